@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Linq;
 using System.Timers;
 using DMXUploader2._0.UI;
@@ -16,6 +17,7 @@ namespace DMXUploader2._0.Control
         private bool countDownFlag = false; 
         private bool alreadyPlugInFlag = false;
         private int second;
+        private string devicePort = ConfigurationManager.AppSettings["DevicePort"];
 
         public TimeThread(MainForm mf, bool alreadyPlugInFlag)
         {
@@ -73,11 +75,11 @@ namespace DMXUploader2._0.Control
         {
             foreach (string COM in com.Ports.SerialPortNames)
             {
-                if (COM.Equals("COM129"))
+                if (COM.Equals(devicePort))
                 {
                     // The port is added to the combo box only once per plug-in, so the countdown
                     // starts once per plug-in.
-                    if (!mf.getComNameComboBox().Items.Contains("COM129"))
+                    if (!mf.getComNameComboBox().Items.Contains(devicePort))
                     {
                         if (!countDownFlag)
                         {
@@ -99,7 +101,7 @@ namespace DMXUploader2._0.Control
             }
             // When the port is gone, the state is reset so the next plug-in starts a fresh
             // countdown.
-            if (!com.Ports.SerialPortNames.Contains("COM129"))
+            if (!com.Ports.SerialPortNames.Contains(devicePort))
             {
                 countDownFlag = false;
                 this.boxTimer.Enabled = false;

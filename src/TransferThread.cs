@@ -56,8 +56,6 @@ namespace DMXUploader2._0.Control
                 }
             }
 
-            //流的总大小
-            fileLength = fileStream.Length - 10;
             //计算要传送的包数
             int packageNum = 0;
             // Rounds up, e.g. 1000 bytes gives 7 full packets plus one partial, so 8.
