@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DMXUploader2._0.UI;
@@ -78,6 +79,22 @@ namespace DMXUploader2._0.Tests
                 form.Controls.OfType<CheckBox>().Single().Checked = erase;
                 UploadToSuccess(form);
                 Assert.Equal(Packets(file, erase ? 11 : 10), File.ReadAllBytes(image));
+            }
+        }
+
+        [Fact]
+        public void AfterTheCountdownReachesZeroTheUploadSkipsByteTenToo()
+        {
+            byte[] file = new byte[11 + 136];
+            new Random(0).NextBytes(file);
+            MainForm form = FormWithFile(file);
+            using (new Device("--image " + image))
+            {
+                Device.WaitFor(() => form.getBoxCountDownLabel().Text == "0s", 70);
+                // TimeThread sets the version flag to 2 one tick after it shows "0s".
+                Thread.Sleep(1500);
+                UploadToSuccess(form);
+                Assert.Equal(Packets(file, 11), File.ReadAllBytes(image));
             }
         }
 
