@@ -18,8 +18,6 @@ namespace DMXUploader2._0.UI
 
         private void InitializeComponent()
         {
-            // DropDownList: the port list is filled from a timer thread, which the DropDown style
-            // does not survive under mono.
             this.comNameComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(12, 12), Size = new Size(200, 21) };
             // Visible from the start with empty text: TimeThread only changes its text.
             this.boxCountDownLabel = new Label { Location = new Point(220, 15), Size = new Size(60, 20) };

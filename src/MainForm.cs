@@ -10,7 +10,7 @@ namespace DMXUploader2._0.UI
 {
     public partial class MainForm : Form
     {
-        private static bool STOP_FLAG = false;
+        private static volatile bool STOP_FLAG = false;
         private static int softWareVersionFlag = 0;
         private static bool alreadyUploadFlag = false;
 

@@ -11,10 +11,11 @@ namespace DMXUploader2._0.Control
         private SerialPort com;
 
         /// <summary>
-        /// Static so the transfer loop can poll them without a reference to the listener instance.
+        /// Static so the transfer loop can poll them without a reference to the listener instance;
+        /// volatile so its spinning reads see what the serial event thread sets.
         /// </summary>
-        private static bool ACK_FLAG = false;
-        private static bool NAK_FLAG = false;
+        private static volatile bool ACK_FLAG = false;
+        private static volatile bool NAK_FLAG = false;
 
         private static byte ACK = 6;
         private static byte NAK = 21;

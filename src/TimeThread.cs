@@ -22,6 +22,9 @@ namespace DMXUploader2._0.Control
         public TimeThread(MainForm mf, bool alreadyPlugInFlag)
         {
             this.mf = mf;
+            // Both timers raise their ticks on the form's thread, which owns the controls they change.
+            this.boxTimer.SynchronizingObject = mf;
+            this.listenPortTimer.SynchronizingObject = mf;
             this.boxTimer.Interval = 1000;
             this.boxTimer.Elapsed += new ElapsedEventHandler(boxTimer_Elapsed);
             this.boxTimer.Enabled = false;
@@ -51,7 +54,7 @@ namespace DMXUploader2._0.Control
         }
 
         /// <summary>
-        /// Runs on a timer thread and touches the form directly. At zero the version flag becomes 2
+        /// Runs on the form's thread. At zero the version flag becomes 2
         /// and the label stays at "0s" until the timer stops.
         /// </summary>
         private void boxTimer_Elapsed(object sender, ElapsedEventArgs e)

@@ -30,7 +30,7 @@ namespace DMXUploader2._0.Control
             spManager.init();
             long fileLength = 0;
             // The file starts with a 10-byte header that is skipped and never sent.
-            FileStream fileStream = new FileStream(this.inputFilePath, FileMode.Open);
+            FileStream fileStream = new FileStream(this.inputFilePath, FileMode.Open, FileAccess.Read);
             //读前10字节
             fileStream.Read(new byte[10], 0, 10);               
 

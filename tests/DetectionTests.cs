@@ -15,7 +15,9 @@ namespace DMXUploader2._0.Tests
         [Fact]
         public void EachPlugInListsThePortAndCountsDownAndUnplugClearsBoth()
         {
-            MainForm form = new MainForm();
+            MainForm form = Device.StartProgram();
+            bool offFormThread = false;
+            form.getBoxCountDownLabel().TextChanged += (sender, e) => offFormThread |= form.InvokeRequired;
             // The second plug-in starts a fresh countdown.
             for (int plugIn = 0; plugIn < 2; plugIn++)
             {
@@ -30,6 +32,7 @@ namespace DMXUploader2._0.Tests
                 }
                 Device.WaitFor(() => form.getComNameComboBox().Items.Count == 0 && form.getBoxCountDownLabel().Text == "");
             }
+            Assert.False(offFormThread, "the timers changed the form from another thread");
         }
 
         [Fact]

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
+using DMXUploader2._0.UI;
 using Xunit;
 
 // The code keeps its state in static flags: one test at a time.
@@ -26,6 +28,17 @@ namespace DMXUploader2._0.Tests
         {
             Process.Start("kill", process.Id.ToString()).WaitForExit();
             process.WaitForExit();
+        }
+
+        /// <summary>Runs a MainForm as Program does, in Application.Run, on a thread of its own.</summary>
+        public static MainForm StartProgram()
+        {
+            MainForm form = null;
+            Thread ui = new Thread(() => { form = new MainForm(); Application.Run(form); }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            WaitFor(() => form != null && form.IsHandleCreated);
+            return form;
         }
 
         public static void WaitFor(Func<bool> condition, int seconds = 10)

@@ -30,14 +30,18 @@ namespace DMXUploader2._0.Tests
             return packets.ToArray();
         }
 
-        /// <summary>A shown form with the file chosen, made before the fixture is plugged in.</summary>
+        /// <summary>A running form with the file chosen, made before the fixture is plugged in.</summary>
         private MainForm FormWithFile(byte[] file)
         {
             File.WriteAllBytes(firmware, file);
-            MainForm form = new MainForm();
-            form.Show();
-            form.Controls.OfType<TextBox>().Single().Text = firmware;
+            MainForm form = Device.StartProgram();
+            form.Invoke(new MethodInvoker(() => form.Controls.OfType<TextBox>().Single().Text = firmware));
             return form;
+        }
+
+        private static void Click(Button button)
+        {
+            button.Invoke(new MethodInvoker(button.PerformClick));
         }
 
         private static bool CloseMessageBox()
@@ -57,7 +61,7 @@ namespace DMXUploader2._0.Tests
         private void UploadToSuccess(MainForm form)
         {
             Device.WaitFor(() => form.getComNameComboBox().SelectedItem != null);
-            form.getUploadButton().PerformClick();
+            Click(form.getUploadButton());
             Assert.False(form.getUploadButton().Enabled || form.getAddFileButton().Enabled || form.getRefreshButton().Enabled);
             Device.WaitFor(CloseMessageBox);
             AssertButtonsBack(form);
@@ -76,8 +80,12 @@ namespace DMXUploader2._0.Tests
             MainForm form = FormWithFile(file);
             using (new Device("--image " + image + " " + deviceArguments))
             {
-                form.Controls.OfType<CheckBox>().Single().Checked = erase;
-                UploadToSuccess(form);
+                form.Invoke(new MethodInvoker(() => form.Controls.OfType<CheckBox>().Single().Checked = erase));
+                // Another program reading the file does not stop the upload.
+                using (File.OpenRead(firmware))
+                {
+                    UploadToSuccess(form);
+                }
                 Assert.Equal(Packets(file, erase ? 11 : 10), File.ReadAllBytes(image));
             }
         }
@@ -106,9 +114,9 @@ namespace DMXUploader2._0.Tests
             using (new Device("--silent"))
             {
                 Device.WaitFor(() => form.getComNameComboBox().SelectedItem != null);
-                form.getUploadButton().PerformClick();
+                Click(form.getUploadButton());
                 Device.WaitFor(() => form.getProgressBar().Value == 1);
-                form.getStopButton().PerformClick();
+                Click(form.getStopButton());
                 AssertButtonsBack(form);
                 Assert.False(CloseMessageBox());
                 Assert.NotEqual("100%", form.getPercentLabel().Text);
@@ -123,10 +131,9 @@ namespace DMXUploader2._0.Tests
         [Fact]
         public async Task UploadWithoutAFileSaysSoAndStartsNothing()
         {
-            MainForm form = new MainForm();
-            form.Show();
+            MainForm form = Device.StartProgram();
             Task closer = Task.Run(() => Device.WaitFor(CloseMessageBox));
-            form.getUploadButton().PerformClick();
+            Click(form.getUploadButton());
             await closer;
             Assert.False(form.getStopButton().Enabled);
         }
