@@ -25,7 +25,7 @@ namespace DMXUploader2._0.Control
 
         public void transfer()
         {
-            DMXUploader2._0.UI.MainForm.setSTOPFLAG(false);
+            MainForm.setSTOPFLAG(false);
             SerialPortManager spManager = new SerialPortManager(comName);
             spManager.init();
             long fileLength = 0;
@@ -97,7 +97,7 @@ namespace DMXUploader2._0.Control
                             if (sendCount < packageNum)
                             {
                                 sendCount = sendCount + 1;
-                                double d = (double)((double)sendCount / (double)packageNum) * 100;
+                                double d = (double)sendCount / packageNum * 100;
                                 string percentString = string.Format("{0:F}%", d);
                                 // The label colour toggles on every second packet as a visible
                                 // sign of activity.
@@ -134,7 +134,7 @@ namespace DMXUploader2._0.Control
                         PortListener.setACKFlag(false);
                         sendFlag = true;
                         sendByteFlag = true;
-                        readByte = fileStream.Read(packet, 0, 136); ;
+                        readByte = fileStream.Read(packet, 0, 136);
                         break;
                     }
                     if (MainForm.isSTOPFLAG())
