@@ -13,7 +13,7 @@ namespace DMXUploader2._0.Control
         private MainForm mf;
         private Timer boxTimer = new Timer();
         private Timer listenPortTimer = new Timer();
-        private Computer com = new Computer();
+        private Computer computer = new Computer();
         private bool countDownFlag = false; 
         private bool alreadyPlugInFlag = false;
         private int second;
@@ -76,7 +76,7 @@ namespace DMXUploader2._0.Control
         /// </summary>
         private void listenPortTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            foreach (string COM in com.Ports.SerialPortNames)
+            foreach (string COM in computer.Ports.SerialPortNames)
             {
                 if (COM.Equals(devicePort))
                 {
@@ -104,7 +104,7 @@ namespace DMXUploader2._0.Control
             }
             // When the port is gone, the state is reset so the next plug-in starts a fresh
             // countdown.
-            if (!com.Ports.SerialPortNames.Contains(devicePort))
+            if (!computer.Ports.SerialPortNames.Contains(devicePort))
             {
                 countDownFlag = false;
                 this.boxTimer.Enabled = false;
