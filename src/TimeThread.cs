@@ -72,7 +72,7 @@ namespace DMXUploader2._0.Control
         }
 
         /// <summary>
-        /// Polls every 50 ms for COM129, the fixed port the device shows up on.
+        /// Polls every 50 ms for the DevicePort setting, the fixed port the device shows up on.
         /// </summary>
         private void listenPortTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
