@@ -40,7 +40,7 @@ namespace DMXUploader2._0.Tests
         {
             using (new Device())
             {
-                MainForm form = new MainForm();
+                MainForm form = Device.StartProgram();
                 System.Threading.Thread.Sleep(1500);
                 Assert.Empty(form.getComNameComboBox().Items);
                 Assert.Equal("", form.getBoxCountDownLabel().Text);
