@@ -30,15 +30,19 @@ namespace DMXUploader2._0.Tests
             process.WaitForExit();
         }
 
-        /// <summary>Runs a MainForm as Program does, in Application.Run, on a thread of its own.</summary>
+        private static MainForm running;
+
+        /// <summary>Runs a MainForm as Program does, in Application.Run, on a thread of its own, after
+        /// closing the one before: mono's text layout fails when forms on two threads draw at once.</summary>
         public static MainForm StartProgram()
         {
+            running?.Invoke(new MethodInvoker(running.Close));
             MainForm form = null;
             Thread ui = new Thread(() => { form = new MainForm(); Application.Run(form); }) { IsBackground = true };
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
             WaitFor(() => form != null && form.IsHandleCreated);
-            return form;
+            return running = form;
         }
 
         public static void WaitFor(Func<bool> condition, int seconds = 10)
